@@ -59,7 +59,7 @@ namespace Alvovio.VPro.VProConsole
                         {
                             // The splash is shown only if the bitmap sits next to the executable;
                             // a missing file just skips it.
-                            string splashPath = Application.StartupPath + "\\VproConsole.bmp";
+                            string splashPath = Path.Combine(Application.StartupPath, "VproConsole.bmp");
                             if (File.Exists(splashPath))
                             {
                                 Image image = new Bitmap(splashPath);

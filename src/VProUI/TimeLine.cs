@@ -1750,6 +1750,7 @@ namespace Alvovio.VPro.VProUI
 				if (displayDate != value)
 				{
 					displayDate = value; 
+					SetScrollBarToDisplayDate();
 				}
 			}
 		}

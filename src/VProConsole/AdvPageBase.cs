@@ -34,7 +34,11 @@ namespace Alvovio.VPro.VProConsole
         public virtual VProConnection Connection
         {
             get { return m_Connection; }
-            set { m_Connection = value; }
+            set
+            {
+                m_Connection = value;
+                RefreshPage();
+            }
         }
 
         public string Title
@@ -90,10 +94,49 @@ namespace Alvovio.VPro.VProConsole
 
         public virtual void VolumesChanged()
         {
+            RefreshPage();
         }
 
         public virtual void JobsChanged()
         {
+            RefreshPage();
+        }
+
+        /// <summary>
+        /// Shows the agent's current state; called on a new connection and on every change.
+        /// </summary>
+        protected virtual void RefreshPage()
+        {
+        }
+
+        /// <summary>
+        /// A details list filling the page, with a column for each string key.
+        /// </summary>
+        protected ListView CreateList(params string[] columnKeys)
+        {
+            ListView list = new ListView();
+            list.View = View.Details;
+            list.FullRowSelect = true;
+            list.MultiSelect = false;
+            list.HideSelection = false;
+            list.Dock = DockStyle.Fill;
+            foreach (string key in columnKeys)
+                list.Columns.Add(StringTable.GetString(key), 110);
+            Controls.Add(list);
+            return list;
+        }
+
+        // Runs an agent operation; a failure is shown and the page keeps going.
+        protected void CallAgent(MethodInvoker operation)
+        {
+            try
+            {
+                operation();
+            }
+            catch (Exception ex)
+            {
+                AlertDialog.ShowError(Title, ex.Message, ex);
+            }
         }
 
         /// <summary>

@@ -17,52 +17,23 @@ namespace Alvovio.VPro.VProConsole
         private const int TASK_SAVE_FILE = 7;
         private const int TASK_FORGET_DRIVE = 8;
 
-        private ListView m_List = new ListView();
+        private ListView m_List;
         private bool m_ShowHiddenDrives = false;
 
         public AdvPageDrives(PageAdvanced pageAdvanced, VProConnection vProConn) : base(pageAdvanced, vProConn)
         {
             Title = StringTable.GetString("ADV_DRIVES_TITLE");
-            m_List.View = View.Details;
-            m_List.FullRowSelect = true;
-            m_List.MultiSelect = false;
-            m_List.HideSelection = false;
-            m_List.Dock = DockStyle.Fill;
-            foreach (string key in new string[] { "DRIVES_COL_DRIVE", "DRIVES_COL_LABEL", "DRIVES_COL_SIZE",
-                "DRIVES_COL_STATUS", "DRIVES_COL_JOBS", "DRIVES_COL_LAST_POINT" })
-            {
-                m_List.Columns.Add(StringTable.GetString(key), 110);
-            }
+            m_List = CreateList("DRIVES_COL_DRIVE", "DRIVES_COL_LABEL", "DRIVES_COL_SIZE",
+                "DRIVES_COL_STATUS", "DRIVES_COL_JOBS", "DRIVES_COL_LAST_POINT");
             m_List.Columns[5].Width = 140;
             m_List.SelectedIndexChanged += delegate { UpdateTasks(); };
-            Controls.Add(m_List);
-            RefreshList();
-        }
-
-        public override VProConnection Connection
-        {
-            get { return base.Connection; }
-            set
-            {
-                base.Connection = value;
-                RefreshList();
-            }
-        }
-
-        public override void VolumesChanged()
-        {
-            RefreshList();
-        }
-
-        public override void JobsChanged()
-        {
-            RefreshList();
+            RefreshPage();
         }
 
         public void UpdateVisibleDrives(bool showHiddenDrives)
         {
             m_ShowHiddenDrives = showHiddenDrives;
-            RefreshList();
+            RefreshPage();
         }
 
         private Volume SelectedVolume
@@ -75,7 +46,7 @@ namespace Alvovio.VPro.VProConsole
             get { return m_Connection.Protector; }
         }
 
-        private void RefreshList()
+        protected override void RefreshPage()
         {
             string selectedId = SelectedVolume == null ? null : SelectedVolume.Id;
             m_List.BeginUpdate();
@@ -131,18 +102,6 @@ namespace Alvovio.VPro.VProConsole
                     TaskGroup.GetItem(i).Enabled = volume != null;
             }
             TaskGroup.GetItem(TASK_FORGET_DRIVE).Visible = volume != null && !volume.Present;
-        }
-
-        private void CallAgent(MethodInvoker call)
-        {
-            try
-            {
-                call();
-            }
-            catch (Exception ex)
-            {
-                AlertDialog.Show(this, ex.Message, Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
         }
 
         public void OnAddProtection(object sender, EventArgs e)

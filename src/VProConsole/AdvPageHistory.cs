@@ -55,26 +55,6 @@ namespace Alvovio.VPro.VProConsole
             Controls.Add(m_TimeLine);
         }
 
-        public override VProConnection Connection
-        {
-            get { return base.Connection; }
-            set
-            {
-                base.Connection = value;
-                RefreshTimeLine();
-            }
-        }
-
-        public override void VolumesChanged()
-        {
-            RefreshTimeLine();
-        }
-
-        public override void JobsChanged()
-        {
-            RefreshTimeLine();
-        }
-
         /// <summary>
         /// Enables the items that need a recovery point only while one is selected.
         /// </summary>
@@ -93,7 +73,7 @@ namespace Alvovio.VPro.VProConsole
         // Rebuilds the rows and items; the selected recovery point stays selected while it exists.
         // TimeLine.SelectedIndex runs Application.DoEvents, which can deliver another change while
         // this one rebuilds: that change is rebuilt after this one.
-        private void RefreshTimeLine()
+        protected override void RefreshPage()
         {
             if (m_Refreshing)
             {
@@ -166,19 +146,6 @@ namespace Alvovio.VPro.VProConsole
             if (volume == null)
                 return volumeId;
             return string.IsNullOrEmpty(volume.Label) ? volume.Name : volume.Name + " (" + volume.Label + ")";
-        }
-
-        // Agent failures are shown, not thrown.
-        private void CallAgent(MethodInvoker call)
-        {
-            try
-            {
-                call();
-            }
-            catch (Exception ex)
-            {
-                AlertDialog.ShowError(Title, StringTable.GetString("HISTORY_ERR_AGENT"), ex);
-            }
         }
 
         private void CallAgentWithFolder(string descriptionKey, Action<string> call)

@@ -18,33 +18,16 @@ namespace Alvovio.VPro.VProConsole
         // Task indices of the items that need a selected job (all but Define New Backup and Save File).
         private static readonly int[] JOB_TASKS = { 0, 1, 2, 3, 4, 6, 7 };
 
-        private ListView m_List = new ListView();
+        private ListView m_List;
 
         public AdvPageJobs(PageAdvanced pageAdvanced, VProConnection vProConn) : base(pageAdvanced, vProConn)
         {
             Title = StringTable.GetString("JOBS_TITLE");
-            m_List.View = View.Details;
-            m_List.FullRowSelect = true;
-            m_List.MultiSelect = false;
-            m_List.HideSelection = false;
-            m_List.Dock = DockStyle.Fill;
-            foreach (string key in new string[] { "JOBS_COL_NAME", "JOBS_COL_DRIVES", "JOBS_COL_SCHEDULE",
-                "JOBS_COL_DESTINATION", "JOBS_COL_OFFSITE", "JOBS_COL_ENABLED", "JOBS_COL_LAST_POINT" })
-                m_List.Columns.Add(StringTable.GetString(key), 110);
+            m_List = CreateList("JOBS_COL_NAME", "JOBS_COL_DRIVES", "JOBS_COL_SCHEDULE",
+                "JOBS_COL_DESTINATION", "JOBS_COL_OFFSITE", "JOBS_COL_ENABLED", "JOBS_COL_LAST_POINT");
             m_List.Columns[2].Width = 150;
             m_List.SelectedIndexChanged += delegate { UpdateTaskItems(); };
-            Controls.Add(m_List);
-            RefreshList();
-        }
-
-        public override VProConnection Connection
-        {
-            get { return base.Connection; }
-            set
-            {
-                base.Connection = value;
-                RefreshList();
-            }
+            RefreshPage();
         }
 
         // Mono lays out the list's column header only when the list is filled while it is shown.
@@ -52,17 +35,7 @@ namespace Alvovio.VPro.VProConsole
         {
             base.OnVisibleChanged(e);
             if (Visible)
-                RefreshList();
-        }
-
-        public override void VolumesChanged()
-        {
-            RefreshList();
-        }
-
-        public override void JobsChanged()
-        {
-            RefreshList();
+                RefreshPage();
         }
 
         // The schedule as the list shows it, e.g. "Mon, Wed, Fri at 22:00".
@@ -80,7 +53,7 @@ namespace Alvovio.VPro.VProConsole
             get { return m_List.SelectedItems.Count == 0 ? null : (BackupJob)m_List.SelectedItems[0].Tag; }
         }
 
-        private void RefreshList()
+        protected override void RefreshPage()
         {
             string selectedId = SelectedJob == null ? null : SelectedJob.Id;
             m_List.Items.Clear();
@@ -110,19 +83,6 @@ namespace Alvovio.VPro.VProConsole
                 return;
             foreach (int index in JOB_TASKS)
                 TaskGroup.GetItem(index).Enabled = SelectedJob != null;
-        }
-
-        // Runs an agent operation; an error is shown and the page keeps going.
-        private void CallAgent(MethodInvoker operation)
-        {
-            try
-            {
-                operation();
-            }
-            catch (Exception ex)
-            {
-                AlertDialog.ShowError(Title, ex.Message, ex);
-            }
         }
 
         private void EditSelectedJob()

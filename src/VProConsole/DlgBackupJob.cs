@@ -75,11 +75,11 @@ namespace Alvovio.VPro.VProConsole
             }
 
             Button ok = new Button();
-            ok.Text = StringTable.GetString("JOBDLG_OK");
+            ok.Text = StringTable.GetString("BTN_OK");
             ok.SetBounds(224, m_Top + 4, 80, 24);
             ok.Click += new EventHandler(OnOK);
             Button cancel = new Button();
-            cancel.Text = StringTable.GetString("JOBDLG_CANCEL");
+            cancel.Text = StringTable.GetString("BTN_CANCEL");
             cancel.SetBounds(308, m_Top + 4, 80, 24);
             cancel.DialogResult = DialogResult.Cancel;
             Controls.Add(ok);

@@ -38,11 +38,11 @@ namespace Alvovio.VPro.VProConsole
             m_Compression.SelectedIndex = (int)Compression.Standard;
 
             Button ok = new Button();
-            ok.Text = StringTable.GetString("JOBDLG_OK");
+            ok.Text = StringTable.GetString("BTN_OK");
             ok.SetBounds(184, 84, 80, 24);
             ok.DialogResult = DialogResult.OK;
             Button cancel = new Button();
-            cancel.Text = StringTable.GetString("JOBDLG_CANCEL");
+            cancel.Text = StringTable.GetString("BTN_CANCEL");
             cancel.SetBounds(268, 84, 80, 24);
             cancel.DialogResult = DialogResult.Cancel;
             Controls.AddRange(new Control[] { label, m_Description, compressionLabel, m_Compression, ok, cancel });

@@ -33,12 +33,12 @@ namespace Alvovio.VPro.VProConsole
             foreach (Volume volume in volumes)
                 m_List.Items.Add(volume.Name + "  " + volume.Label);
             Button ok = new Button();
-            ok.Text = StringTable.GetString("DRIVES_BUTTON_OK");
+            ok.Text = StringTable.GetString("BTN_OK");
             ok.DialogResult = DialogResult.OK;
             ok.Enabled = false;
             ok.SetBounds(150, 197, 75, 23);
             Button cancel = new Button();
-            cancel.Text = StringTable.GetString("DRIVES_BUTTON_CANCEL");
+            cancel.Text = StringTable.GetString("BTN_CANCEL");
             cancel.DialogResult = DialogResult.Cancel;
             cancel.SetBounds(235, 197, 75, 23);
             m_List.SelectedIndexChanged += delegate { ok.Enabled = m_List.SelectedIndex >= 0; };

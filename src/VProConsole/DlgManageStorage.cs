@@ -45,12 +45,12 @@ namespace Alvovio.VPro.VProConsole
                 m_List.Items.Add(item);
             }
             Button ok = new Button();
-            ok.Text = StringTable.GetString("DRIVES_BUTTON_OK");
+            ok.Text = StringTable.GetString("BTN_OK");
             ok.DialogResult = DialogResult.OK;
             ok.SetBounds(350, 267, 75, 23);
             ok.Click += new EventHandler(OnOK);
             Button cancel = new Button();
-            cancel.Text = StringTable.GetString("DRIVES_BUTTON_CANCEL");
+            cancel.Text = StringTable.GetString("BTN_CANCEL");
             cancel.DialogResult = DialogResult.Cancel;
             cancel.SetBounds(435, 267, 75, 23);
             AcceptButton = ok;

@@ -29,11 +29,11 @@ namespace Alvovio.VPro.VProConsole
             m_Days.Value = days;
             m_Days.SetBounds(10, 48, 80, 20);
             Button ok = new Button();
-            ok.Text = StringTable.GetString("DRIVES_BUTTON_OK");
+            ok.Text = StringTable.GetString("BTN_OK");
             ok.DialogResult = DialogResult.OK;
             ok.SetBounds(150, 82, 75, 23);
             Button cancel = new Button();
-            cancel.Text = StringTable.GetString("DRIVES_BUTTON_CANCEL");
+            cancel.Text = StringTable.GetString("BTN_CANCEL");
             cancel.DialogResult = DialogResult.Cancel;
             cancel.SetBounds(235, 82, 75, 23);
             AcceptButton = ok;

@@ -1572,7 +1572,7 @@ namespace Alvovio.VPro.VProUI
 		/// <summary>
 		/// Places an item in its day column and row. For example, 3 days after StartDate with
 		/// CellWidth 35 gives a left edge of 1 + 105 = 106. The element is made 1 pixel smaller
-		/// than the cell so the grid lines stay visible. Left is shifted by the current horizontal
+		/// than the cell so the grid lines stay visible. Left and Top are shifted by the current
 		/// scroll so the element lands in view coordinates. The method returns null when the column
 		/// lies beyond the horizontal scrollbar's maximum.
 		/// </summary>
@@ -1588,7 +1588,7 @@ namespace Alvovio.VPro.VProUI
 			TimeLineElement timeLineElement = new TimeLineElement(item, this);
 			timeLineElement.Width = CellWidth - 1;
 			timeLineElement.Height = CellHeight - 1;
-			timeLineElement.Top = 1 + (catIndex * CellHeight);
+			timeLineElement.Top = 1 + (catIndex * CellHeight) - grid.VerticalScroll.Value;
 
 			int horzScrollPosition = this.HorzScrollPosition;
 			timeLineElement.Left = itemStartLeft - horzScrollPosition;

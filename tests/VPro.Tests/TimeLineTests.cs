@@ -89,6 +89,14 @@ namespace VPro.Tests
 
                 t.EndDate = start.AddDays(200);
                 Assert.Equal(TimeLine.TIME_LINE_GRID_WIDTH, t.AutoScrollMinWidth);
+
+                // Rebuilt while scrolled down, the elements stay in their rows.
+                for (int i = 0; i < 20; i++)
+                    t.AddTimeLineItem(Item("r" + i, start.AddDays(2)));
+                t.RefreshDisplayedItems();
+                t.grid.AutoScrollPosition = new Point(0, 100);
+                t.RefreshDisplayedItems();
+                Assert.Equal(1 - t.grid.VerticalScroll.Value, t.grid.Controls.Cast<TimeLineElement>().Min(e => e.Top));
             }
         }
 

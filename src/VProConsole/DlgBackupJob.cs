@@ -12,7 +12,7 @@ namespace Alvovio.VPro.VProConsole
     /// <summary>
     /// The backup job dialog: a new job or the settings of one; OK saves it through the agent.
     /// </summary>
-    public class DlgBackupJob : Form
+    public class DlgBackupJob : DlgBase
     {
         private Protector m_Protector;
         private BackupJob m_Job;
@@ -26,16 +26,11 @@ namespace Alvovio.VPro.VProConsole
         private DateTimePicker m_Time = new DateTimePicker();
         private TextBox m_Offsite = new TextBox();
 
-        public DlgBackupJob(Protector protector, BackupJob job, IEnumerable<string> checkedVolumeIds)
+        public DlgBackupJob(Protector protector, BackupJob job, IEnumerable<string> checkedVolumeIds) : base(400, 350)
         {
             m_Protector = protector;
             m_Job = job;
             Text = StringTable.GetString("JOBDLG_TITLE");
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new System.Drawing.Size(400, 350);
 
             AddRow("JOBDLG_NAME", m_Name, 260, 20);
             AddRow("JOBDLG_DRIVES", m_Drives, 260, 80);
@@ -74,18 +69,10 @@ namespace Alvovio.VPro.VProConsole
                 m_Offsite.Text = job.OffsiteFolder;
             }
 
-            Button ok = new Button();
-            ok.Text = StringTable.GetString("BTN_OK");
-            ok.SetBounds(224, m_Top + 4, 80, 24);
+            // OK closes the dialog only once OnOK has saved the job.
+            Button ok = AddOKCancel();
+            ok.DialogResult = DialogResult.None;
             ok.Click += new EventHandler(OnOK);
-            Button cancel = new Button();
-            cancel.Text = StringTable.GetString("BTN_CANCEL");
-            cancel.SetBounds(308, m_Top + 4, 80, 24);
-            cancel.DialogResult = DialogResult.Cancel;
-            Controls.Add(ok);
-            Controls.Add(cancel);
-            AcceptButton = ok;
-            CancelButton = cancel;
         }
 
         // Places a label and its control on the next row.

@@ -9,19 +9,14 @@ namespace Alvovio.VPro.VProConsole
     /// <summary>
     /// Asks for the description and compression of a backup run.
     /// </summary>
-    public class DlgBackupOptions : Form
+    public class DlgBackupOptions : DlgBase
     {
         private TextBox m_Description = new TextBox();
         private ComboBox m_Compression = new ComboBox();
 
-        public DlgBackupOptions()
+        public DlgBackupOptions() : base(360, 120)
         {
             Text = StringTable.GetString("OPTIONSDLG_TITLE");
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new System.Drawing.Size(360, 120);
 
             Label label = new Label();
             label.Text = StringTable.GetString("OPTIONSDLG_DESCRIPTION");
@@ -37,17 +32,8 @@ namespace Alvovio.VPro.VProConsole
                 StringTable.GetString("OPTIONSDLG_STANDARD"), StringTable.GetString("OPTIONSDLG_HIGH") });
             m_Compression.SelectedIndex = (int)Compression.Standard;
 
-            Button ok = new Button();
-            ok.Text = StringTable.GetString("BTN_OK");
-            ok.SetBounds(184, 84, 80, 24);
-            ok.DialogResult = DialogResult.OK;
-            Button cancel = new Button();
-            cancel.Text = StringTable.GetString("BTN_CANCEL");
-            cancel.SetBounds(268, 84, 80, 24);
-            cancel.DialogResult = DialogResult.Cancel;
-            Controls.AddRange(new Control[] { label, m_Description, compressionLabel, m_Compression, ok, cancel });
-            AcceptButton = ok;
-            CancelButton = cancel;
+            Controls.AddRange(new Control[] { label, m_Description, compressionLabel, m_Compression });
+            AddOKCancel();
         }
 
         public string Description

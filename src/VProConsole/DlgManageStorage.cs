@@ -11,22 +11,16 @@ namespace Alvovio.VPro.VProConsole
     /// <summary>
     /// A drive's recovery points with check boxes; OK deletes the checked ones through the agent.
     /// </summary>
-    public class DlgManageStorage : Form
+    public class DlgManageStorage : DlgBase
     {
         private Protector m_Protector;
         private ListView m_List = new ListView();
 
-        public DlgManageStorage(Protector protector, string volumeId)
+        public DlgManageStorage(Protector protector, string volumeId) : base(520, 300)
         {
             m_Protector = protector;
             Volume volume = protector.FindVolume(volumeId);
             Text = StringTable.Format("DRIVES_STORAGE_TITLE", volume == null ? volumeId : volume.Name);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new System.Drawing.Size(520, 300);
 
             Label label = new Label();
             label.Text = StringTable.GetString("DRIVES_STORAGE_PROMPT");
@@ -44,18 +38,8 @@ namespace Alvovio.VPro.VProConsole
                 item.Tag = point;
                 m_List.Items.Add(item);
             }
-            Button ok = new Button();
-            ok.Text = StringTable.GetString("BTN_OK");
-            ok.DialogResult = DialogResult.OK;
-            ok.SetBounds(350, 267, 75, 23);
-            ok.Click += new EventHandler(OnOK);
-            Button cancel = new Button();
-            cancel.Text = StringTable.GetString("BTN_CANCEL");
-            cancel.DialogResult = DialogResult.Cancel;
-            cancel.SetBounds(435, 267, 75, 23);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.AddRange(new Control[] { label, m_List, ok, cancel });
+            Controls.AddRange(new Control[] { label, m_List });
+            AddOKCancel().Click += new EventHandler(OnOK);
         }
 
         private void OnOK(object sender, EventArgs e)

@@ -102,6 +102,14 @@ namespace Alvovio.VPro.VProConsole
             RefreshPage();
         }
 
+        // Mono lays out a list's column header only when the list is filled while it is shown.
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (Visible)
+                RefreshPage();
+        }
+
         /// <summary>
         /// Shows the agent's current state; called on a new connection and on every change.
         /// </summary>

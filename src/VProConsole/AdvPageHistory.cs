@@ -178,7 +178,11 @@ namespace Alvovio.VPro.VProConsole
                 return;
             try
             {
-                Process.Start(folder);
+                // Mono does not run the desktop's opener for a folder itself.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start(new ProcessStartInfo("xdg-open", "\"" + folder + "\"") { UseShellExecute = false });
+                else
+                    Process.Start(folder);
             }
             catch (Exception ex)
             {

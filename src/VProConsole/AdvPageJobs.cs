@@ -30,14 +30,6 @@ namespace Alvovio.VPro.VProConsole
             RefreshPage();
         }
 
-        // Mono lays out the list's column header only when the list is filled while it is shown.
-        protected override void OnVisibleChanged(EventArgs e)
-        {
-            base.OnVisibleChanged(e);
-            if (Visible)
-                RefreshPage();
-        }
-
         // The schedule as the list shows it, e.g. "Mon, Wed, Fri at 22:00".
         private static string ScheduleText(BackupJob job)
         {
@@ -88,8 +80,10 @@ namespace Alvovio.VPro.VProConsole
         private void EditSelectedJob()
         {
             BackupJob job = SelectedJob;
-            if (job != null)
-                new DlgBackupJob(m_Connection.Protector, job, job.VolumeIds).ShowDialog(this);
+            if (job == null)
+                return;
+            using (DlgBackupJob dlg = new DlgBackupJob(m_Connection.Protector, job, job.VolumeIds))
+                dlg.ShowDialog(this);
         }
 
         public void m_BackupNowContextMenuItem_Click(object sender, EventArgs e)
@@ -104,9 +98,11 @@ namespace Alvovio.VPro.VProConsole
             BackupJob job = SelectedJob;
             if (job == null)
                 return;
-            DlgBackupOptions dlg = new DlgBackupOptions();
-            if (dlg.ShowDialog(this) == DialogResult.OK)
-                CallAgent(delegate { m_Connection.Protector.RunJob(job.Id, dlg.Description, dlg.Compression); });
+            using (DlgBackupOptions dlg = new DlgBackupOptions())
+            {
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                    CallAgent(delegate { m_Connection.Protector.RunJob(job.Id, dlg.Description, dlg.Compression); });
+            }
         }
 
         public void m_ChangeScheduleMenuItem_Click(object sender, EventArgs e)
@@ -126,7 +122,8 @@ namespace Alvovio.VPro.VProConsole
 
         public void m_CreateJobMenuItem_Click(object sender, EventArgs e)
         {
-            new DlgBackupJob(m_Connection.Protector, null, new string[0]).ShowDialog(this);
+            using (DlgBackupJob dlg = new DlgBackupJob(m_Connection.Protector, null, new string[0]))
+                dlg.ShowDialog(this);
         }
 
         public void m_DeleteJobMenuItem_Click(object sender, EventArgs e)

@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Forms;
 
+using Alvovio.VPro.VProUI;
+
 namespace Alvovio.VPro.VProConsole
 {
     /// <summary>
@@ -10,6 +12,9 @@ namespace Alvovio.VPro.VProConsole
     {
         public MyApplicationContext(MainForm mainForm) : base(mainForm)
         {
+            // Connected before the loop starts, so an agent that fails reaches Main's catch block.
+            if (mainForm.CurVProConn == null)
+                mainForm.CurVProConn = new VProConnection();
         }
     }
 }

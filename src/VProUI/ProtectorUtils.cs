@@ -14,11 +14,21 @@ namespace Alvovio.VPro.VProUI
     /// </summary>
     public class ProtectorUtils
     {
+        private static readonly TraceListener s_TraceListener = new LogTraceListener();
+
+        // Takes Trace output into the debug log.
+        private class LogTraceListener : TraceListener
+        {
+            public override void Write(string message) { WriteLog(message); }
+            public override void WriteLine(string message) { WriteLog(message); }
+        }
+
         public static void InitDebugging(string fileName)
         {
             try
             {
                 TextLogger.Open(Path.Combine(Path.GetTempPath(), fileName));
+                Trace.Listeners.Add(s_TraceListener);
             }
             catch (Exception)
             {
@@ -27,6 +37,7 @@ namespace Alvovio.VPro.VProUI
 
         public static void StopDebugging()
         {
+            Trace.Listeners.Remove(s_TraceListener);
             TextLogger.Close();
         }
 

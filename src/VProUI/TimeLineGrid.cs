@@ -17,7 +17,7 @@ namespace Alvovio.VPro.VProUI
 		public event ScrollEventHandler VertScrollValueChanged;
 
 		private TimeLine timeLine;
-		private ToolTip toolTip = new ToolTip();
+		private ToolTip toolTip = new ToolTip() { ShowAlways = true };
 		private Brush backBrush, weekendBrush, selBrush, curDateBrush, displayDateBrush;
 		private Pen linePen;
 

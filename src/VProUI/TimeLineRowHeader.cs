@@ -21,7 +21,7 @@ namespace Alvovio.VPro.VProUI
 		public bool heightTruncated;
 
 		private TimeLine timeLine;
-		private ToolTip toolTip = new ToolTip();
+		private ToolTip toolTip = new ToolTip() { ShowAlways = true };
 		private int cellHeight, toolTipRow = -1;
 		private Brush headerBrush, selectedBrush, textBrush, selectedTextBrush;
 		private Font headerFont;

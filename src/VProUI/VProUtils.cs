@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using Microsoft.Win32;
 
+using Alvovio.Resources;
+
 namespace Alvovio.VPro.VProUI
 {
     /// <summary>
@@ -34,10 +36,10 @@ namespace Alvovio.VPro.VProUI
             }
         }
 
-        // The product art is missing: a blank placeholder.
+        // The product art is missing: a plain grey placeholder.
         public static Icon GetProductIcon()
         {
-            return Icon.FromHandle(new Bitmap(32, 32).GetHicon());
+            return Icon.FromHandle(ImageService.CreatePlaceholder(32).GetHicon());
         }
 
         private static string ReadString(RegistryKey root, string name)

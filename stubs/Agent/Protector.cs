@@ -157,6 +157,8 @@ namespace Alvovio.VPro.Agent
             {
                 Volumes.Remove(FindVolume(volumeId));
                 RecoveryPoints.RemoveAll(p => p.VolumeId == volumeId);
+                Jobs.ForEach(j => j.VolumeIds.Remove(volumeId));
+                Jobs.RemoveAll(j => j.VolumeIds.Count == 0);
             });
         }
 

@@ -141,6 +141,37 @@ public class ConsoleTests
         }
     }
 
+    [Fact]
+    public void MainLogsItsStopAndReportsAnAgentThatFailsAtStart()
+    {
+        string dir = TestEnv.Isolate();
+        string log = Path.Combine(Path.GetTempPath(), "VProConsole.log.txt");
+        MethodInfo main = typeof(MainForm).Assembly.EntryPoint;
+        using (Answer(f => f.Modal, f => f.Close()))
+        using (Answer(f => f is MainForm && !Application.OpenForms.Cast<Form>().Any(o => o.Modal), f => f.Close()))
+            main.Invoke(null, new object[] { new[] { "-NoSplash" } });
+        Assert.Contains("-----Stop VProConsole.exe", File.ReadAllLines(log).Last(l => l.Trim() != ""));
+
+        // A damaged agent state file: the agent's own error reaches the event log, the box and the caller.
+        File.WriteAllText(Directory.CreateDirectory(dir + "/.config/Alvovio").FullName + "/VProAgent.xml", "<?xml version=\"1.0\"?><State><Volumes><Vol");
+        Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + dir + "/events");
+        bool shown = false;
+        try
+        {
+            using (Answer(f => f.Text == "VProConsole Error", f => { shown = true; f.Close(); }))
+            {
+                Exception ex = Assert.Throws<TargetInvocationException>(() => main.Invoke(null, new object[] { new[] { "-NoSplash" } }));
+                Assert.IsType<InvalidOperationException>(ex.InnerException);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+        }
+        Assert.True(shown);
+        Assert.Contains("(InvalidOperationException)", File.ReadAllText(Directory.GetFiles(dir + "/events", "*.log", SearchOption.AllDirectories).Single()));
+    }
+
     private static MethodInfo ProgramMethod(string name)
     {
         return typeof(MainForm).Assembly.GetType("Alvovio.VPro.VProConsole.Program").GetMethod(name);

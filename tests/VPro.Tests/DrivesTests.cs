@@ -138,10 +138,14 @@ public class DrivesTests : IDisposable
         for (int i = 0; i < 7; i++)
             Assert.True(page.TaskGroup.GetItem(i).Enabled);
         Assert.False(page.TaskGroup.GetItem(8).Visible);
+        BackupJob only = agent.AddJob(new BackupJob { Name = "Only M", VolumeIds = { "M:" }, Destination = "x" });
+        BackupJob both = agent.AddJob(new BackupJob { Name = "Both", VolumeIds = { "A:", "M:" }, Destination = "x" });
         Select("M:");
         Assert.True(page.TaskGroup.GetItem(8).Visible);
         Click(8, Yes);
         Assert.Null(agent.FindVolume("M:"));
+        Assert.Null(agent.FindJob(only.Id));
+        Assert.Equal(new[] { "A:" }, agent.FindJob(both.Id).VolumeIds);
         Assert.Equal("A:B:", Names());
         Assert.False(page.TaskGroup.GetItem(8).Visible);
     }

@@ -62,7 +62,7 @@ public class HistoryTests : IDisposable
             if (f.Modal && !answered)
             {
                 answered = true;
-                answer(f, f.GetType().GetField("owner", NP).GetValue(f));
+                answer(f, f.GetType().GetField("owner", NP)?.GetValue(f));
             }
         };
         timer.Start();
@@ -89,6 +89,8 @@ public class HistoryTests : IDisposable
             Application.DoEvents();
             Thread.Sleep(100);
         }
+        // The placeholder art must be seen on the grid.
+        Assert.Equal(255, ((System.Drawing.Bitmap) line.ItemImageList.Images[0]).GetPixel(8, 8).A);
         Assert.Equal(new[] { "A:0", "B:1" }, line.alOrderedVisibleCategories.Select(c => c.CategoryDisplayName + c.ImageIndex));
         TimeLineElement today = Elements()[1];
         Assert.Equal(new object[] { agent.GetRecoveryPoints("B:")[0], 1 + line.CellHeight, 1 + 14 * line.CellWidth - line.HorzScrollPosition },
@@ -109,6 +111,35 @@ public class HistoryTests : IDisposable
             f.AcceptButton.PerformClick();
         });
         Assert.Equal(new[] { "Drive\tTime\tDescription\tFile", "A:\t" + agent.RecoveryPoints[0].Time + "\tD\t" + dir + "/rp0" }, File.ReadAllLines(file));
+    }
+
+    [Fact]
+    public void ExploreOpensTheMountedFolderOrSaysItCannot()
+    {
+        Open(true, 0);
+        Pick(0);
+        string path = Environment.GetEnvironmentVariable("PATH");
+        try
+        {
+            File.WriteAllText(dir + "/xdg-open", "#!/bin/sh\necho \"$@\" >> " + dir + "/opened\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + dir + "/xdg-open").WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+            // No box shows, so Click finds no dialog to answer.
+            Assert.Throws<Xunit.Sdk.TrueException>(() => Click(page.TASK_EXPLORE, (f, box) => f.Close()));
+            for (int i = 0; i < 50 && !File.Exists(dir + "/opened"); i++)
+                Thread.Sleep(100);
+            Thread.Sleep(200);
+            Assert.Equal(new[] { dir }, File.ReadAllLines(dir + "/opened"));
+
+            Environment.SetEnvironmentVariable("PATH", dir + "/none");
+            string caption = null;
+            Click(page.TASK_EXPLORE, (f, box) => { caption = f.Text; f.Close(); });
+            Assert.Equal(page.Title, caption);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
     }
 
     [Fact]

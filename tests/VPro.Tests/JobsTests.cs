@@ -178,8 +178,10 @@ public class JobsTests : IDisposable
     public void JobDialogRefusesEmptyFields()
     {
         Action<Form> close = f => f.Close();
-        Answer(f => Fill(f, " ", true, dest), close, f => Fill(f, "N", false, dest), close, f => Fill(f, "N", true, ""), close, close);
+        Form dialog = null;
+        Answer(f => Fill(dialog = f, " ", true, dest), close, f => Fill(f, "N", false, dest), close, f => Fill(f, "N", true, ""), close, close);
         Click(5);
+        Assert.True(dialog.IsDisposed);
         // D: the job dialog, M: a message box.
         Assert.Equal("DMDMDMD", string.Concat(seen.Select(t => t[0])));
         Assert.Empty(agent.Jobs);

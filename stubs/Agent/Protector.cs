@@ -126,11 +126,14 @@ namespace Alvovio.VPro.Agent
 
         public void RemoveProtection(string volumeId)
         {
-            Do("Protection removed from " + FindVolume(volumeId).Name, true, true, () =>
-            {
-                Jobs.ForEach(j => j.VolumeIds.Remove(volumeId));
-                Jobs.RemoveAll(j => j.VolumeIds.Count == 0);
-            });
+            Do("Protection removed from " + FindVolume(volumeId).Name, true, true, () => RemoveFromJobs(volumeId));
+        }
+
+        // Takes the drive out of every job; a job left with no drive is deleted.
+        private void RemoveFromJobs(string volumeId)
+        {
+            Jobs.ForEach(j => j.VolumeIds.Remove(volumeId));
+            Jobs.RemoveAll(j => j.VolumeIds.Count == 0);
         }
 
         public void CopyDrive(string sourceVolumeId, string targetVolumeId) { Do("Drive " + FindVolume(sourceVolumeId).Name + " copied to " + FindVolume(targetVolumeId).Name, true, false, () => { }); }
@@ -157,8 +160,7 @@ namespace Alvovio.VPro.Agent
             {
                 Volumes.Remove(FindVolume(volumeId));
                 RecoveryPoints.RemoveAll(p => p.VolumeId == volumeId);
-                Jobs.ForEach(j => j.VolumeIds.Remove(volumeId));
-                Jobs.RemoveAll(j => j.VolumeIds.Count == 0);
+                RemoveFromJobs(volumeId);
             });
         }
 

@@ -75,7 +75,7 @@ namespace Alvovio.VPro.VProConsole
             // the start of this handler.
             DateTime timing = ProtectorUtils.OutputDebugInfo("PageAdvanced_Load Start ");
 
-            // Any exception during setup is swallowed, leaving the page partly built; m_pages is
+            // Any exception during setup is shown, leaving the page partly built; m_pages is
             // assigned near the end, so if setup fails earlier it stays null and the broadcast
             // methods do nothing.
             try
@@ -233,8 +233,9 @@ namespace Alvovio.VPro.VProConsole
                 
                 ProtectorUtils.OutputDebugInfo("PageAdvanced_Load 6 ", timing);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AlertDialog.ShowError(Text, ex.Message, ex);
             }
 
             ProtectorUtils.OutputDebugInfo("PageAdvanced_Load End ", timing);
@@ -370,11 +371,15 @@ namespace Alvovio.VPro.VProConsole
         public void OnSelectEvent(object sender, EventArgs e)
         {
             Cursor = Cursors.WaitCursor;
-            // The wait cursor is restored only if the dialog returns normally; an exception leaves
-            // it as a wait cursor.
-            DlgViewEvents dlgViewEvents = new DlgViewEvents(m_Connection.Protector);
-            dlgViewEvents.ShowDialog(this);
-            Cursor = Cursors.Default;
+            try
+            {
+                using (DlgViewEvents dlgViewEvents = new DlgViewEvents(m_Connection.Protector))
+                    dlgViewEvents.ShowDialog(this);
+            }
+            finally
+            {
+                Cursor = Cursors.Default;
+            }
         }
         
         public void OnSelectProgress(object sender, EventArgs e)

@@ -1108,6 +1108,7 @@ namespace Alvovio.VPro.VProUI
 				m_TicksDividerColor = value;
 				// The divider pen is used in this control's OnPaint; each child control keeps its
 				// own pen, which is reset below.
+				dividerPen.Dispose();
 				dividerPen = new Pen(m_TicksDividerColor, 1);
 
 				this.Refresh();
@@ -1254,10 +1255,11 @@ namespace Alvovio.VPro.VProUI
 			}
 			set
 			{
-				// AutoScrollPosition is read and written as a Point; only X is replaced, so the
-				// vertical position is kept.
+				// AutoScrollPosition reads back negative offsets but is set with positive ones; only
+				// X is replaced and Y is negated, so the vertical position is kept.
 				Point p = grid.AutoScrollPosition;
 				p.X = value;
+				p.Y = -p.Y;
 				grid.AutoScrollPosition = p;
 				header.Refresh();
 			}
@@ -1805,6 +1807,7 @@ namespace Alvovio.VPro.VProUI
 					SolidBrush brush = (SolidBrush) entry.Value;
 					brush.Dispose();
 				}
+				dividerPen.Dispose();
 			}
 			base.Dispose( disposing );
 		}

@@ -97,6 +97,8 @@ namespace VPro.Tests
                 t.grid.AutoScrollPosition = new Point(0, 100);
                 t.RefreshDisplayedItems();
                 Assert.Equal(1 - t.grid.VerticalScroll.Value, t.grid.Controls.Cast<TimeLineElement>().Min(e => e.Top));
+                t.HorzScrollPosition = t.CellWidth;
+                Assert.Equal(new[] { t.CellWidth, 100 }, new[] { t.HorzScrollPosition, t.grid.VerticalScroll.Value });
             }
         }
 

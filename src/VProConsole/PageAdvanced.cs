@@ -101,25 +101,25 @@ namespace Alvovio.VPro.VProConsole
                 // The last argument is the item's task index, which the drives page can use to
                 // find this item later; indices 0 to 8 must stay in this order and stay unique.
                 drivesTaskGroup.AddItem(StringTable.GetString("ADV_TASK_ADD_PROTECTION"),   null,
-                    new System.EventHandler(volPage.OnAddProtection), (Int32)0);
+                    new System.EventHandler(volPage.OnAddProtection), 0);
                 drivesTaskGroup.AddItem(StringTable.GetString("ADV_TASK_ONE_TIME_BACKUP"), null,
-                    new System.EventHandler(volPage.OnOneTimeBackup), (Int32)1);
+                    new System.EventHandler(volPage.OnOneTimeBackup), 1);
                 drivesTaskGroup.AddItem(StringTable.GetString("ADV_TASK_REMOVE_PROTECTION"),    null,
-                    new System.EventHandler(volPage.OnRemoveProtection), (Int32)2);
+                    new System.EventHandler(volPage.OnRemoveProtection), 2);
                 drivesTaskGroup.AddItem(StringTable.GetString("ADV_TASK_COPY_DRIVE"),   null,
-                    new System.EventHandler(volPage.OnCopyDrive), (Int32)3);
+                    new System.EventHandler(volPage.OnCopyDrive), 3);
                 drivesTaskGroup.AddItem(StringTable.GetString("ADV_TASK_RECOVER_DRIVE"),    null,
-                    new System.EventHandler(volPage.OnRecoverDrive), (Int32)4);
+                    new System.EventHandler(volPage.OnRecoverDrive), 4);
 
                 drivesTaskGroup.AddItem(StringTable.GetString("ADV_TASK_CUSTOMIZE_STATUS_SETTING"),   null,
-                    new System.EventHandler(volPage.OnCustomizeStatusSetting), (Int32)5);
+                    new System.EventHandler(volPage.OnCustomizeStatusSetting), 5);
                 drivesTaskGroup.AddItem(StringTable.GetString("ADV_TASK_MANAGE_STORAGE"),   null,
-                    new System.EventHandler(volPage.OnManageStorage), (Int32) 6);
+                    new System.EventHandler(volPage.OnManageStorage), 6);
                 drivesTaskGroup.AddItem(StringTable.GetString("ADV_TASK_SAVE_FILE"),    null,
-                    new System.EventHandler(volPage.OnSaveFile), (Int32) 7);
+                    new System.EventHandler(volPage.OnSaveFile), 7);
                 Alvovio.UI.Controls.SymSidebarItem item;
                 item = drivesTaskGroup.AddItem(StringTable.GetString("ADV_TASK_FORGET_DRIVE"),   null,
-                    new System.EventHandler(volPage.OnForget), (Int32) 8);
+                    new System.EventHandler(volPage.OnForget), 8);
                 // The forget-drive item is created hidden so the drives page can show it through
                 // TaskGroup when it applies.
                 item.Visible = false;
@@ -138,23 +138,23 @@ namespace Alvovio.VPro.VProConsole
                     Alvovio.VPro.VProConsole.Properties.Resources.Tasks16                	);
                
                 jobsTaskGroup.AddItem(StringTable.GetString("ADV_TASK_BACK_UP_NOW"),    null,
-                    new System.EventHandler(imageJobsPage.m_BackupNowContextMenuItem_Click), (Int32) 0);
+                    new System.EventHandler(imageJobsPage.m_BackupNowContextMenuItem_Click), 0);
                 jobsTaskGroup.AddItem(StringTable.GetString("ADV_TASK_RUN_BACKUP_WITH_OPTIONS"), null,
-                    new System.EventHandler(imageJobsPage.miBackUpWithOptions_Click), (Int32) 1);
+                    new System.EventHandler(imageJobsPage.miBackUpWithOptions_Click), 1);
                 jobsTaskGroup.AddItem(StringTable.GetString("ADV_TASK_EDIT_SCHEDULE"),    null,
-                    new System.EventHandler(imageJobsPage.m_ChangeScheduleMenuItem_Click), (Int32) 2);
+                    new System.EventHandler(imageJobsPage.m_ChangeScheduleMenuItem_Click), 2);
                 jobsTaskGroup.AddItem(StringTable.GetString("ADV_TASK_EDIT_SETTINGS"),    null,
-                    new System.EventHandler(imageJobsPage.m_EditJobMenuItem_Click), (Int32) 3);
+                    new System.EventHandler(imageJobsPage.m_EditJobMenuItem_Click), 3);
                 jobsTaskGroup.AddItem(StringTable.GetString("ADV_TASK_EDIT_OFFSITE"),    null,
-                    new System.EventHandler(imageJobsPage.m_EditOffsiteMenuItem_Click), (Int32) 4);
+                    new System.EventHandler(imageJobsPage.m_EditOffsiteMenuItem_Click), 4);
                 jobsTaskGroup.AddItem(StringTable.GetString("ADV_TASK_DEFINE_NEW_BACKUP"), null,
-                    new System.EventHandler(imageJobsPage.m_CreateJobMenuItem_Click), (Int32) 5);
+                    new System.EventHandler(imageJobsPage.m_CreateJobMenuItem_Click), 5);
                 jobsTaskGroup.AddItem(StringTable.GetString("ADV_TASK_REMOVE_BACKUP"), null,
-                    new System.EventHandler(imageJobsPage.m_DeleteJobMenuItem_Click), (Int32) 6);
+                    new System.EventHandler(imageJobsPage.m_DeleteJobMenuItem_Click), 6);
                 jobsTaskGroup.AddItem(StringTable.GetString("ADV_TASK_DISABLE_BACKUP"), null, 
-                    new System.EventHandler(imageJobsPage.m_DisableContextMenuItem_Click), (Int32) 7);
+                    new System.EventHandler(imageJobsPage.m_DisableContextMenuItem_Click), 7);
                 jobsTaskGroup.AddItem(StringTable.GetString("ADV_TASK_SAVE_FILE"),    null, 
-                    new System.EventHandler(imageJobsPage.OnSaveFile), (Int32) 8);
+                    new System.EventHandler(imageJobsPage.OnSaveFile), 8);
                 // Only the drives group starts visible, matching tab 0 being selected at first.
                 jobsTaskGroup.Visible = false;
 

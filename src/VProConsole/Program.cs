@@ -170,9 +170,7 @@ namespace Alvovio.VPro.VProConsole
                 // exception.
                 EventLog eventLog = new EventLog("Application");
                 eventLog.Source = UIMainUtils.GetProductName();
-                string errorMsg = String.Empty;
-
-                errorMsg = string.Format("{0}: {1}({2}){1}{3}",
+                string errorMsg = string.Format("{0}: {1}({2}){1}{3}",
                    StringTable.Format("ERR_CANNOT_LAUNCH_PROGRAM", "VProConsole.exe"),
                    System.Environment.NewLine,
                    ex.GetType().Name,

@@ -93,7 +93,7 @@ namespace Alvovio.VPro.VProUI
 		private int					m_CellHeight = 25;
 		private int					m_SelectedIndex = -1;
 
-		private String				m_SelectedCatetgoryName = "";
+		private String				m_SelectedCategoryName = "";
 		private ImageList			m_CategoryImageList;
 		private	ImageList			m_ItemImageList;
 		private bool				m_SelectRows = false;
@@ -154,7 +154,7 @@ namespace Alvovio.VPro.VProUI
 
 			htCategories = new Hashtable();
 			htSolidBrushes = new Hashtable();
-			catExtraBrush = GetSolidBrush(Color.FromArgb(172, 199, 247));
+			catExtraBrush = GetSolidBrush(m_RowHeaderExtraColor);
 
 			this.DoubleBuffered = true;
 			
@@ -241,7 +241,7 @@ namespace Alvovio.VPro.VProUI
 
 		public String SelectedCategoryName
 		{
-			get { return m_SelectedCatetgoryName; }
+			get { return m_SelectedCategoryName; }
 		}
 
 		[Category("TimeLine"), Description("Determines which row will be selected in the TimeLine.  The SelectRows property must be set to True")]
@@ -257,9 +257,9 @@ namespace Alvovio.VPro.VProUI
 					// Any index past the last visible row clears the name but is still stored
 					// below. The name is only set for an index that maps to a visible category.
 					if ((value == -1) || (value > (alOrderedVisibleCategories.Count - 1)))
-						m_SelectedCatetgoryName = "";
+						m_SelectedCategoryName = "";
 					else
-						m_SelectedCatetgoryName = alOrderedVisibleCategories[value].CategoryName;
+						m_SelectedCategoryName = alOrderedVisibleCategories[value].CategoryName;
 					int previousIndex = m_SelectedIndex;
 					m_SelectedIndex = value;
 
@@ -1238,9 +1238,8 @@ namespace Alvovio.VPro.VProUI
 		{
 			get
 			{
-				int numColRemainder = grid.HorizontalScroll.LargeChange / CellWidth;
-				int scrollToPos = numColRemainder * CellWidth;
-				return scrollToPos;
+				int numColumns = grid.HorizontalScroll.LargeChange / CellWidth;
+				return numColumns * CellWidth;
 			}
 		}
 		/// <summary>
@@ -1430,16 +1429,12 @@ namespace Alvovio.VPro.VProUI
 			if ((this.CategoryImageList != null) && (this.CategoryImageList.Images.Count > 0))
 				catImageWidth = this.CategoryImageList.ImageSize.Width + 3;
 
-			Graphics g = this.CreateGraphics(); 
-			try
+			using (Graphics g = this.CreateGraphics())
 			{
 				int index = 0;
 				foreach(TimeLineCategory cat in alOrderedVisibleCategories)
 				{
-					String categoryName = cat.CategoryName;
 					String catDisplayName = cat.CategoryDisplayName;
-					TimeLineCategory category = (TimeLineCategory) htCategories[categoryName];
-					ArrayList catItemsList = category.Items;
 
 					int curWidth;
 					// The visible list is walked by position, so GetCategory(index) returns the
@@ -1464,12 +1459,6 @@ namespace Alvovio.VPro.VProUI
 					}
 					index++;
 				}
-				g.Dispose();
-			}
-			finally
-			{
-				if (g != null)
-					((IDisposable)g).Dispose();
 			}
 			grid.AutoScrollMinSize = new Size(AutoScrollMinWidth, alOrderedVisibleCategories.Count*CellHeight);
 			maxWidth += 15;
@@ -1592,8 +1581,7 @@ namespace Alvovio.VPro.VProUI
 			timeLineElement.Height = CellHeight - 1;
 			timeLineElement.Top = 1 + (catIndex * CellHeight) - grid.VerticalScroll.Value;
 
-			int horzScrollPosition = this.HorzScrollPosition;
-			timeLineElement.Left = itemStartLeft - horzScrollPosition;
+			timeLineElement.Left = itemStartLeft - this.HorzScrollPosition;
 			return timeLineElement;
 		}
 		/// <summary>
@@ -1638,9 +1626,8 @@ namespace Alvovio.VPro.VProUI
 		/// </summary>
 		private void grid_VertScrollValueChanged(object sender, System.Windows.Forms.ScrollEventArgs e)
 		{
-			// Keeps the row header directly below the date header and inside the border:
-			// TIME_LINE_HEADER_HEIGHT + 1.
-			rowHeader.Top = 56;
+			// Keeps the row header directly below the date header and inside the border.
+			rowHeader.Top = TIME_LINE_HEADER_HEIGHT + 1;
 			rowHeader.Height = CalcRowHeaderHeight();
 			rowHeader.Refresh();
 		}
